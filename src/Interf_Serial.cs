@@ -276,7 +276,7 @@ namespace RgbOneUp
 				if (api == API_DOTNET) {
 					if (Rs232.OpenPort(nPort)) {
 						comPort = nPort;
-						Rs232.ConfigPort(2560, 8, StopBits.Two, Parity.None);
+						Rs232.ConfigPort(2560, 8, StopBits.One, Parity.None);
 						
 						// One request reads three bytes from the red address, covering red, green
 						// and blue at 0x71 to 0x73.

@@ -2,7 +2,9 @@
  * pseudo-terminal as COM<PORT> in the working folder, prints that name, and answers the
  * controller's six-byte requests from a 64 KiB memory whose model code at 0x009A is MODEL
  * (default 0x08). A read is answered by START and the bytes asked for, a write by storing the
- * byte and answering START; a request with a wrong checksum gets no answer. */
+ * byte and answering START; a request with a wrong checksum gets no answer. The controller
+ * frames its bytes with one stop bit: a port set to two takes its back-to-back reply as
+ * framing errors, so while the port is set so, its replies are lost. */
 #define _GNU_SOURCE
 #include <fcntl.h>
 #include <signal.h>
@@ -28,7 +30,7 @@ static void quit(int number)
 int main(int argc, char **argv)
 {
 	unsigned char req[6];
-	struct termios raw;
+	struct termios raw, line;
 	int n = 0, master = posix_openpt(O_RDWR | O_NOCTTY), slave;
 
 	if (argc < 2 || master < 0 || grantpt(master) || unlockpt(master))
@@ -59,14 +61,18 @@ int main(int argc, char **argv)
 			continue;
 		unsigned addr = req[2] << 8 | req[3];
 		unsigned char reply[257] = { START };
+		int size = 0;
 		if (req[1] == RD_REQ) {
 			for (int i = 0; i < req[4]; i++)
 				reply[1 + i] = memory[(addr + i) & 0xFFFF];
-			write(master, reply, 1 + req[4]);
+			size = 1 + req[4];
 		} else if (req[1] == WR_REQ) {
 			memory[addr] = req[4];
-			write(master, reply, 1);
+			size = 1;
 		}
+		tcgetattr(slave, &line);
+		if (size && !(line.c_cflag & CSTOPB))
+			write(master, reply, size);
 	}
 	return 0;
 }
