@@ -158,7 +158,7 @@ namespace RgbOneUp
 						// sum is cut to a byte, e.g. 0x01 + 0x71 + 0xFE = 0x170 gives 0x70.
 						Rs232.WritePort(new byte[] { START, WR_REQ, HADDR_RED, LADDR_RED,
 						                             (byte)(rgbColor.Red & 0xFE),
-						                             (byte)(HADDR_RED+LADDR_RED+(byte)(rgbColor.Red & 0xFE)) }, 6);
+						                             (byte)(HADDR_RED+LADDR_RED+(rgbColor.Red & 0xFE)) }, 6);
 						
 						// If any acknowledgement is missing, the next port is tried, but channels
 						// already written stay written.
@@ -168,7 +168,7 @@ namespace RgbOneUp
 
 								Rs232.WritePort(new byte[] { START, WR_REQ, HADDR_GREEN, LADDR_GREEN,
 								                             (byte)(rgbColor.Green & 0xFE),
-								                             (byte)(HADDR_GREEN+LADDR_GREEN+(byte)(rgbColor.Green & 0xFE)) }, 6);
+								                             (byte)(HADDR_GREEN+LADDR_GREEN+(rgbColor.Green & 0xFE)) }, 6);
 								
 								if (Rs232.ReadPort(Buf, 1, 500) == 1) {
 									if (Buf[0] == START) {
@@ -176,7 +176,7 @@ namespace RgbOneUp
 
 										Rs232.WritePort(new byte[] { START, WR_REQ, HADDR_BLUE, LADDR_BLUE,
 										                             (byte)(rgbColor.Blue & 0xFE),
-										                             (byte)(HADDR_BLUE+LADDR_BLUE+(byte)(rgbColor.Blue & 0xFE)) }, 6);
+										                             (byte)(HADDR_BLUE+LADDR_BLUE+(rgbColor.Blue & 0xFE)) }, 6);
 
 										if (Rs232.ReadPort(Buf, 1, 500) == 1) {
 											if (Buf[0] == START) {
@@ -205,7 +205,7 @@ namespace RgbOneUp
 						
 						byte[] WrBuf = new byte[] { START, WR_REQ, HADDR_RED, LADDR_RED,
 						                            (byte)(rgbColor.Red & 0xFE),
-						                            (byte)(HADDR_RED+LADDR_RED+(byte)(rgbColor.Red & 0xFE)) };
+						                            (byte)(HADDR_RED+LADDR_RED+(rgbColor.Red & 0xFE)) };
 						Rs232_Dll.WritePort(hCom, WrBuf, 6);
 						
 						Rs232_Dll.FlushPort(hCom);
@@ -219,7 +219,7 @@ namespace RgbOneUp
 								
 								WrBuf = new byte[] { START, WR_REQ, HADDR_GREEN, LADDR_GREEN,
 									                 (byte)(rgbColor.Green & 0xFE),
-								                     (byte)(HADDR_GREEN+LADDR_GREEN+(byte)(rgbColor.Green & 0xFE)) };
+								                     (byte)(HADDR_GREEN+LADDR_GREEN+(rgbColor.Green & 0xFE)) };
 								Rs232_Dll.WritePort(hCom, WrBuf, 6);
 								
 								Rs232_Dll.FlushPort(hCom);
@@ -233,7 +233,7 @@ namespace RgbOneUp
 	
 										WrBuf = new byte[] { START, WR_REQ, HADDR_BLUE, LADDR_BLUE,
 															 (byte)(rgbColor.Blue & 0xFE),
-								                             (byte)(HADDR_BLUE+LADDR_BLUE+(byte)(rgbColor.Blue & 0xFE)) };
+								                             (byte)(HADDR_BLUE+LADDR_BLUE+(rgbColor.Blue & 0xFE)) };
 										Rs232_Dll.WritePort(hCom, WrBuf, 6);
 
 										Rs232_Dll.FlushPort(hCom);
