@@ -1,4 +1,3 @@
-using System.IO.Ports;
 using System.Diagnostics;
 
 namespace RgbOneUp
