@@ -6,7 +6,7 @@ namespace RgbOneUp
 	{
 		private bool _running;
 		
-		public bool Isrunning
+		public bool IsRunning
 		{
 			get
 			{

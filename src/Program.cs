@@ -11,7 +11,7 @@ namespace RgbOneUp
 		[STAThread]
 		static void Main()
 		{
-			if (new PreviousInstance().Isrunning) {
+			if (new PreviousInstance().IsRunning) {
 				MessageBox.Show("RgbOneUp is already running.", "RgbOneUp");
 				return;
 			}

@@ -100,12 +100,12 @@ namespace RgbOneUp
 		[Fact]
 		public void PreviousInstanceSeesOnlyAnotherProcessOfTheSameName()
 		{
-			Assert.False(new PreviousInstance().Isrunning);
+			Assert.False(new PreviousInstance().IsRunning);
 			string copy = Path.Combine(Path.GetTempPath(), Process.GetCurrentProcess().ProcessName);
 			File.Copy("/bin/sleep", copy, true);
 			Process other = Start(copy, "60");
 			try {
-				Assert.True(new PreviousInstance().Isrunning);
+				Assert.True(new PreviousInstance().IsRunning);
 			} finally {
 				Stop(other);
 			}
