@@ -7,8 +7,8 @@ using Xunit;
 namespace RgbOneUp
 {
 	/// <summary>
-	/// Runs each job against controller stand-ins (stubs/rgb1up, found on PATH) linked as COM
-	/// ports in the working folder.
+	/// Runs the program's parts against controller stand-ins (stubs/rgb1up, found on PATH)
+	/// linked as COM ports in the working folder.
 	/// </summary>
 	public class RgbOneUpTests
 	{
